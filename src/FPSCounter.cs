@@ -71,11 +71,7 @@ public class FPSCounter : MonoBehaviour {
 
     //Method to display the fps
     void OnGUI() {
-        if(counter == 0)
-        {
-            counter = 1;
-        }
-        GUI.Label(my_rect, "fps2: " + FramesPerSec +  ",  average fps:  " + (sum_fps / counter) + " min fps:  "+ min_fps + " max fps: " + max_fps);
+        GUI.Label(my_rect, "fps2: " + FramesPerSec +  ",  average fps:  " + (counter == 0 ? 0 : sum_fps / counter) + " min fps:  "+ min_fps + " max fps: " + max_fps);
 
     }
 }

@@ -1,0 +1,8 @@
+public enum PCQSettings
+{
+    Low,
+    Medium,
+    Hi,
+    Ultra,
+    SwitchMedium
+}

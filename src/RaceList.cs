@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace CorgiRaceKit
+{
+    public class RaceList : MonoBehaviour
+    {
+        public List<RaceSetup> Race = new List<RaceSetup>();
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace CorgiRaceKit
+{
+    [Serializable]
+    public class RaceSetup
+    {
+        public int Challenge_ID;
+    }
+}
