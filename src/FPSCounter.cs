@@ -21,8 +21,8 @@ public class FPSCounter : MonoBehaviour {
     private float min_fps = 999;
 
     private int buttonHeight = 40;
-    private int mainWindowWidth = Screen.width-90;
-    private int mainWindowFullWidth = Screen.width;
+    private int mainWindowWidth;
+    private int mainWindowFullWidth;
 
     public int FramesPerSec { get; protected set; }
 
@@ -45,6 +45,8 @@ public class FPSCounter : MonoBehaviour {
         StartCoroutine("FPS");
 
         my_rect = new Rect(0, Screen.height - 60, 200, 50);
+        mainWindowWidth = Screen.width-90;
+        mainWindowFullWidth = Screen.width;
 
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -130,8 +131,9 @@ public static class MyPlayerPrefs
     internal static void DeleteKey(string Key)
     {
         PlayerPrefs.DeleteKey(Key);
-        if(idx !=null)
-            idx.Remove(Key);
+        Init();
+        idx.Remove(Key);
+        PlayerPrefs.SetString("KeysList", string.Join("|", idx.Select(item => item.Key + ";" + item.Value)));
 
     }
 
