@@ -209,10 +209,10 @@ public static class GameEnvironment
             {
                 // The stored format is "WIDTHxHEIGHT", for example "1920x1080". A malformed string
                 // throws.
-                var rr = resStr.Split('x');
+                var resParts = resStr.Split('x');
                 PC_Resolution = new Resolution();
-                PC_Resolution.width = int.Parse(rr[0]);
-                PC_Resolution.height = int.Parse(rr[1]);
+                PC_Resolution.width = int.Parse(resParts[0]);
+                PC_Resolution.height = int.Parse(resParts[1]);
             }
 
             // WinMode true means windowed. The default follows whatever fullscreen state the game

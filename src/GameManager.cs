@@ -18,7 +18,7 @@ public class GameManager : MonoBehaviour
         /// False until the first assignment, so the loaded balance does not play a change
         /// animation.
         /// </summary>
-        bool pm = false;
+        bool player_Money_Loaded = false;
         public int Player_Money
         {
             get
@@ -27,11 +27,11 @@ public class GameManager : MonoBehaviour
             }
             set
             {
-                if (BalanceAdd.Instance && pm && player_Money != value)
+                if (BalanceAdd.Instance && player_Money_Loaded && player_Money != value)
                 {
                     BalanceAdd.Instance.Show(player_Money, value);
                 }
-                pm = true;
+                player_Money_Loaded = true;
                  player_Money = value;
                 if (BalanceAdd.Instance)
                 {
