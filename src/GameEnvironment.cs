@@ -288,7 +288,7 @@ public static class GameEnvironment
     internal static string SecondToTimeStr(int timeSeconds)
     {
         // For example, 125 gives "02:05:00". The last field is always "00".
-        int m = (int)timeSeconds / 60;
+        int m = timeSeconds / 60;
         int s = timeSeconds - m * 60;
         return string.Format("{0}:{1}:00", m.ToString("00"), s.ToString("00"));
     }
@@ -389,12 +389,9 @@ public static class GameEnvironment
 
     internal static CarManager GetCarByIdx(int idx)
     {
-        string Selected_Car_String = "DL_Cars/CAR_ID_" + idx.ToString();
-        GameObject obj = Resources.Load<GameObject>(Selected_Car_String);
+        GameObject obj = Resources.Load<GameObject>("DL_Cars/CAR_ID_" + idx.ToString());
         // Returns the component on the prefab asset. A missing resource makes obj null and throws.
-        CarManager cm = obj.GetComponent<CarManager>();
-        obj = null;
-        return cm;
+        return obj.GetComponent<CarManager>();
     }
 
     public static void SetMusicVolume(float Volume)

@@ -154,7 +154,7 @@ public class GameManager : MonoBehaviour
     public void Buy_Car()
     {
         // An equal price is allowed and leaves a balance of 0.
-        if ((int)Player_Money >= (int)CarManager.Instance.Price)
+        if (Player_Money >= CarManager.Instance.Price)
         {
             Dictionary<string, object> p = new Dictionary<string, object>();
             p.Add("Car_id", CarManager.Instance.Car_ID);
@@ -165,8 +165,8 @@ public class GameManager : MonoBehaviour
             UnityEngine.Analytics.Analytics.CustomEvent("Car_Buy", p);
 
             Firebase.Analytics.FirebaseAnalytics.LogEvent("Car_Buy",
-                                                          new Firebase.Analytics.Parameter("Car_id", (long)CarManager.Instance.Car_ID),
-                                                          new Firebase.Analytics.Parameter("Credits", (long)Instance.Player_Money));
+                                                          new Firebase.Analytics.Parameter("Car_id", CarManager.Instance.Car_ID),
+                                                          new Firebase.Analytics.Parameter("Credits", Instance.Player_Money));
 
             // Playerprefs
             Player_Money = Player_Money - CarManager.Instance.Price;
