@@ -195,7 +195,7 @@ public static class GameEnvironment
             // -1 lets Unity use the platform's default frame rate, with no cap set here.
             Application.targetFrameRate = -1;
 
-            SetPCSetting((PCQSettings)MyPlayerPrefs.GetInt("PCSettings", 2));
+            SetPCSetting((PCQSettings)MyPlayerPrefs.GetInt("PCSettings", (int)PCQSettings.Hi));
             string resStr = MyPlayerPrefs.GetString("PCResolution", string.Empty);
             bool setResDefault = false;
             if (resStr == string.Empty)
