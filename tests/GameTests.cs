@@ -9,7 +9,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// The game's jobs, through the start-up, scenes and prefabs that the example builds.
+// What the game does, through the start-up, scenes and prefabs that the example builds.
 public class GameTests
 {
     // The prefs and host settings of a new install.
