@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -23,8 +22,13 @@ public static class MyPlayerPrefs
         if (idx.ContainsKey(key))
             return;
         idx.Add(key, typ);
-        // The whole index is rewritten on each new key, as "key;type|key;type". A key containing
-        // ';' or '|' breaks parsing in Init.
+        SaveKeyList();
+    }
+
+    private static void SaveKeyList()
+    {
+        // The whole index is rewritten on each new or deleted key, as "key;type|key;type". A key
+        // containing ';' or '|' breaks parsing in Init.
         string keyList = string.Empty;
 
         foreach (var item in idx)
@@ -133,7 +137,7 @@ public static class MyPlayerPrefs
         PlayerPrefs.DeleteKey(Key);
         Init();
         idx.Remove(Key);
-        PlayerPrefs.SetString("KeysList", string.Join("|", idx.Select(item => item.Key + ";" + item.Value)));
+        SaveKeyList();
 
     }
 
